@@ -362,6 +362,7 @@ namespace Messenger_FREEdom
 				try {
 					if (ServiceController.CanStop == true) {
 						ServiceController.Stop();
+						ServiceController.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
 					}
 				} catch(Exception) {
 				} finally {

@@ -1,5 +1,6 @@
 // Stand-in for the Windows Service Control Manager, which Mono lacks off Windows: only what Form1 calls.
-// A service's run state is the string value "Status" of HKLM\SYSTEM\CurrentControlSet\Services\<ServiceName>.
+// A service's run state is the string value "Status" of HKLM\SYSTEM\CurrentControlSet\Services\<ServiceName>;
+// as on Windows, Status is read once and kept until WaitForStatus reads it again.
 // Its keys stay open: Mono's registry drops the handle that every open key to a path shares once one of them closes.
 namespace System.ServiceProcess
 {
@@ -12,6 +13,7 @@ namespace System.ServiceProcess
 	public class ServiceController : System.ComponentModel.Component
 	{
 		public string ServiceName { get; set; }
+		private ServiceControllerStatus? status;
 
 		private RegistryKey OpenKey() {
 			RegistryKey key = Registry.LocalMachine.OpenSubKey("SYSTEM\\CurrentControlSet\\Services\\" + ServiceName, true);
@@ -23,7 +25,10 @@ namespace System.ServiceProcess
 
 		public ServiceControllerStatus Status {
 			get {
-				return (ServiceControllerStatus)Enum.Parse(typeof(ServiceControllerStatus), Convert.ToString(OpenKey().GetValue("Status")));
+				if (status == null) {
+					status = (ServiceControllerStatus)Enum.Parse(typeof(ServiceControllerStatus), Convert.ToString(OpenKey().GetValue("Status")));
+				}
+				return status.Value;
 			}
 		}
 
@@ -36,6 +41,16 @@ namespace System.ServiceProcess
 
 		public void Stop() {
 			OpenKey().SetValue("Status", "Stopped");
+		}
+
+		public void WaitForStatus(ServiceControllerStatus desiredStatus, TimeSpan timeout) {
+			DateTime end = DateTime.Now + timeout;
+			for (status = null; Status != desiredStatus; status = null) {
+				if (DateTime.Now > end) {
+					throw new TimeoutException("Time out has expired and the operation has not been completed.");
+				}
+				System.Threading.Thread.Sleep(250);
+			}
 		}
 	}
 }
