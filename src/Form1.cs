@@ -306,6 +306,11 @@ namespace Messenger_FREEdom
 
 		private void Form1_Load(object sender, System.EventArgs e) {
 			try {
+				LinkLabel1.Links.Clear();
+				LinkLabel1.Links.Add(0, LinkLabel1.Text.Length, "http://larkfield.example");
+				LinkLabel2.Links.Clear();
+				LinkLabel2.Links.Add(13, 6, "https://www.paypal.com/xclick/business=donations%40larkfield.example&no_note=1&tax=0&currency_code=USD&lc=US");
+
 				ServiceController.ServiceName = "Messenger";
 				Registry = Microsoft.Win32.Registry.LocalMachine;
 				Registry = Registry.OpenSubKey("SYSTEM\\CurrentControlSet\\Services\\Messenger", true);
@@ -314,12 +319,10 @@ namespace Messenger_FREEdom
 				GetStartup();
 				SetBtnText();
 
-				LinkLabel1.Links.Clear();
-				LinkLabel1.Links.Add(0, LinkLabel1.Text.Length, "http://larkfield.example");
-				LinkLabel2.Links.Clear();
-				LinkLabel2.Links.Add(13, 6, "https://www.paypal.com/xclick/business=donations%40larkfield.example&no_note=1&tax=0&currency_code=USD&lc=US");
-
-			} catch(Exception) {}
+			} catch(Exception ex) {
+				Button1.Enabled = false;
+				MessageBox.Show(ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
 		}
 
 		private void GetStatus() {

@@ -66,6 +66,30 @@ namespace Messenger_FREEdom
 		}
 
 		[Fact]
+		public void WithoutTheServiceShowsTheErrorTurnsTheButtonOffAndKeepsTheLinks() {
+			Registry.LocalMachine.DeleteSubKeyTree(Key, false);
+			string shown = null;
+			Timer timer = new Timer();
+			timer.Tick += delegate {
+				foreach (Form open in Application.OpenForms) {
+					if (!(open is Form1)) {
+						shown = open.Text;
+						open.Close();
+						break;
+					}
+				}
+			};
+			timer.Start();
+			using (Form1 form = new Form1()) {
+				form.Show();
+				timer.Dispose();
+				Assert.Equal("Messenger FREEdom", shown);
+				Assert.False(Find(form, "Button1").Enabled);
+				Assert.Equal("http://larkfield.example", ((LinkLabel)Find(form, "LinkLabel1")).Links[0].LinkData);
+			}
+		}
+
+		[Fact]
 		public void LinksCarryTheWebsiteAndDonationAddresses() {
 			using (Form1 form = Open(2, "Running")) {
 				LinkLabel website = (LinkLabel)Find(form, "LinkLabel1");
