@@ -11,7 +11,7 @@ namespace Messenger_FREEdom
     public class Form1 : System.Windows.Forms.Form
     {
 		private System.ServiceProcess.ServiceController _ServiceController;
-		private Microsoft.Win32.RegistryKey Registry;
+		private Microsoft.Win32.RegistryKey ServiceKey;
 
 		internal virtual System.Windows.Forms.LinkLabel LinkLabel2
 		{
@@ -312,8 +312,8 @@ namespace Messenger_FREEdom
 				LinkLabel2.Links.Add(13, 6, "https://www.paypal.com/xclick/business=donations%40larkfield.example&no_note=1&tax=0&currency_code=USD&lc=US");
 
 				ServiceController.ServiceName = "Messenger";
-				Registry = Microsoft.Win32.Registry.LocalMachine;
-				Registry = Registry.OpenSubKey("SYSTEM\\CurrentControlSet\\Services\\Messenger", true);
+				ServiceKey = Microsoft.Win32.Registry.LocalMachine;
+				ServiceKey = ServiceKey.OpenSubKey("SYSTEM\\CurrentControlSet\\Services\\Messenger", true);
 			
 				GetStatus();
 				GetStartup();
@@ -337,7 +337,7 @@ namespace Messenger_FREEdom
 
 		private void GetStartup() {
 			String sStartValue;
-			sStartValue = Convert.ToString(Registry.GetValue("Start"));
+			sStartValue = Convert.ToString(ServiceKey.GetValue("Start"));
 			if (sStartValue == "4") {
 				lblStartup.Text = "Disabled"; 
 			} else if (sStartValue == "3") {
@@ -360,7 +360,7 @@ namespace Messenger_FREEdom
 			String btnText = Button1.Text;
 
 			if (btnText == "&Enable") {
-				Registry.SetValue("Start", 2);
+				ServiceKey.SetValue("Start", 2);
 			} else if (btnText == "&Disable") {
 				try {
 					if (ServiceController.CanStop == true) {
@@ -369,7 +369,7 @@ namespace Messenger_FREEdom
 					}
 				} catch(Exception) {
 				} finally {
-					Registry.SetValue("Start", 4);
+					ServiceKey.SetValue("Start", 4);
 				}
 			}
 
