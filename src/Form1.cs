@@ -312,8 +312,7 @@ namespace Messenger_FREEdom
 				LinkLabel2.Links.Add(13, 6, "https://www.paypal.com/xclick/business=donations%40larkfield.example&no_note=1&tax=0&currency_code=USD&lc=US");
 
 				ServiceController.ServiceName = "Messenger";
-				ServiceKey = Microsoft.Win32.Registry.LocalMachine;
-				ServiceKey = ServiceKey.OpenSubKey("SYSTEM\\CurrentControlSet\\Services\\Messenger", true);
+				ServiceKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SYSTEM\\CurrentControlSet\\Services\\Messenger", true);
 			
 				GetStatus();
 				GetStartup();
