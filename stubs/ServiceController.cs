@@ -34,8 +34,8 @@ namespace System.ServiceProcess
 
 		public bool CanStop {
 			get {
-				ServiceControllerStatus status = Status;
-				return status == ServiceControllerStatus.Running || status == ServiceControllerStatus.Paused;
+				ServiceControllerStatus current = Status;
+				return current == ServiceControllerStatus.Running || current == ServiceControllerStatus.Paused;
 			}
 		}
 
